@@ -100,7 +100,7 @@ namespace MyLanderObj
             // load the mySpriteFont
             font = theContentManager.Load<SpriteFont>("myFont");
 
-            // Expects Content\lunartex.txt relative to the working directory.
+            // Expects Content/lunartex.txt relative to the working directory.
             ReadTextureFile();
         }
 
@@ -232,7 +232,7 @@ namespace MyLanderObj
         private void ReadTextureFile()
         {
             int i = 0;
-            StreamReader sr = new StreamReader("Content\\lunartex.txt");
+            StreamReader sr = new StreamReader("Content/lunartex.txt");
             
             while (!sr.EndOfStream)
             {

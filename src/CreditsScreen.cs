@@ -68,7 +68,7 @@ namespace MyLanderObj
         {
             // Reads the file relative to the process working directory, not through the
             // ContentManager, so it must run from the folder that holds Content.
-            StreamReader sr = new StreamReader(@"Content\credits.txt");
+            StreamReader sr = new StreamReader(@"Content/credits.txt");
             while (!sr.EndOfStream)
             {
                 string hashline = sr.ReadLine();

@@ -41,6 +41,20 @@ namespace MyLanderObj
         public const int XINPUT_GAMEPAD_X = 0x00004000;
         public const int XINPUT_GAMEPAD_Y = 0x00008000;
 
+        /// <summary>
+        /// Screen input codes, compared with inpButton, so each one is its XINPUT_* bit.
+        /// </summary>
+        public enum inputcodes
+        {
+            INP_UP = XINPUT_GAMEPAD_DPAD_UP,
+            INP_DOWN = XINPUT_GAMEPAD_DPAD_DOWN,
+            INP_START = XINPUT_GAMEPAD_START,
+            INP_BUTTON_A = XINPUT_GAMEPAD_A,
+            INP_BUTTON_B = XINPUT_GAMEPAD_B,
+            INP_LEFT_BUTTON = XINPUT_GAMEPAD_LEFT_SHOULDER,
+            INP_RIGHT_BUTTON = XINPUT_GAMEPAD_RIGHT_SHOULDER
+        }
+
         
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace MyLanderObj
         {
             // The path is relative to the working directory, and a missing file throws from the
             // constructor.
-            using (StreamReader RstreamReader = new StreamReader("Content\\instr.txt"))
+            using (StreamReader RstreamReader = new StreamReader("Content/instr.txt"))
             {
                 while (!RstreamReader.EndOfStream)
                 {
