@@ -192,13 +192,15 @@ namespace MyLanderObj
                 case OPTION:
                     if (!option.done && !option.bMenu)
                     {
-                        if (inp.fLeftJoystickY < -0.25)
+                        // The stick X beyond ±0.25 is mapped to the shoulder bits, which switch
+                        // the mode.
+                        if (inp.fLeftJoystickX < -0.25)
                         {
-                            inp.inpButton |= Input.XINPUT_GAMEPAD_DPAD_DOWN;
+                            inp.inpButton |= Input.XINPUT_GAMEPAD_LEFT_SHOULDER;
                         }
-                        else if (inp.fLeftJoystickY > 0.25)
+                        else if (inp.fLeftJoystickX > 0.25)
                         {
-                            inp.inpButton |= Input.XINPUT_GAMEPAD_DPAD_UP;
+                            inp.inpButton |= Input.XINPUT_GAMEPAD_RIGHT_SHOULDER;
                         }
                         option.Update(inp.inpButton);
                     }
