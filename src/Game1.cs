@@ -57,6 +57,8 @@ namespace MyLanderObj
         public PlayerIndex pI;
         private GameOverScreen gameOver;
         bool bReleased;
+        // The flight time saved when the quit screen opens, kept across frames for Continue.
+        Single elapsedTime;
 
         public Game1()
         {
@@ -129,7 +131,6 @@ namespace MyLanderObj
 
         protected override void Update(GameTime gameTime)
         {
-            Single elapsedTime = 0.0f;
             seiMusic.Volume = (float)0.5;
             // Play is called every frame. If the instance is already playing, this has no effect.
             seiMusic.Play();
