@@ -31,7 +31,7 @@ namespace MyLanderObj
         {
             // Every slot is polled each frame, so if several press Start together the
             // highest-numbered slot wins iCtlUsed.
-            for (int i = 0; i < MAX_CTLS; i++)
+            for (int i = 1; i <= MAX_CTLS; i++)
             {
                 // Input reads one controller at a time, so ctlNum must be set before GetInput.
                 inp.ctlNum = i;
