@@ -12,7 +12,7 @@ namespace Microsoft.Xna.Framework.Storage
         /// The folder that holds the containers; tests point it at a temporary folder.
         /// </summary>
         internal static string Root = System.IO.Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify),
             "SavedGames", Assembly.GetEntryAssembly()?.GetName().Name ?? "Game");
 
         public bool IsConnected { get { return true; } }
