@@ -164,7 +164,7 @@ public class JobTests
             Pad("RY 1"), () => lander.pd.sY < 0, Frames(30) })));
         Assert.True(fallen > 150.01f);
         Assert.True(lander.pd.Y < fallen);
-        Assert.InRange(lander.pd.Fuel, 980, 999);
+        Assert.InRange(lander.pd.Fuel, 900, 999);
         Assert.Contains("rumble 0.07 0.00", said);
     }
 

@@ -89,6 +89,25 @@ public class LanderRules
     }
 
     [Fact]
+    public void At_the_screen_edges_the_background_scrolls_instead_of_the_lander_moving()
+    {
+        foreach (float[] c in new[] { new[] { 1079.5f, 0.5f, -1 }, new[] { 199, -0.5f, 1 } })
+        {
+            Lander lander = Flight();
+            lander.pd.X = c[0];
+            lander.pd.sX = c[1];
+            int scrolled = 0;
+            for (int i = 0; i < 6; i++)
+            {
+                Fly(lander, 1);
+                scrolled += lander.iBkgScroll;
+            }
+            Assert.Equal(c[0], lander.pd.X);
+            Assert.Equal((int)c[2], Math.Sign(scrolled));
+        }
+    }
+
+    [Fact]
     public void Y_levels_the_lander_and_stops_its_drift()
     {
         Lander lander = Flight();

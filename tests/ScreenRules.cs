@@ -149,6 +149,41 @@ public class ScreenRules
     }
 
     [Fact]
+    public void Start_pauses_too_and_New_Game_opens_the_options_and_Return_to_the_Menu_the_menu()
+    {
+        Game1 game = Create();
+        Quit quit = null;
+        Play(game, Join(ToMenu(game), PressA(), PressA(), new Func<bool>[] {
+            () => game.gameState == GAME && (quit = Get<Quit>(game, "myQuit")) != null,
+            Pad("START 1"), () => Get<bool>(game, "bQuit"), Pad("START 0"), Frames(3),
+            Pad("DOWN 1"), () => Get<int>(quit, "iChoice") == 2, Pad("DOWN 0") },
+            PressA(), new Func<bool>[] { () => game.gameState == OPTION },
+            PressA(), new Func<bool>[] { () => game.gameState == GAME,
+            Pad("BACK 1"), () => Get<bool>(game, "bQuit"), Pad("BACK 0"),
+            Pad("UP 1"), () => Get<int>(quit, "iChoice") == 5, Pad("UP 0"), Frames(12),
+            Pad("UP 1"), () => Get<int>(quit, "iChoice") == 4, Pad("UP 0"), Frames(12),
+            Pad("UP 1"), () => Get<int>(quit, "iChoice") == 3, Pad("UP 0") },
+            PressA(), new Func<bool>[] { () => game.gameState == MENU }));
+    }
+
+    [Fact]
+    public void Game_over_with_a_score_saves_it_and_Start_on_Play_Again_flies_a_new_lander()
+    {
+        Game1 game = Create();
+        Lander lander = null;
+        Play(game, Join(ToMenu(game), PressA(), PressA(), new Func<bool>[] {
+            () => game.gameState == GAME && (lander = Get<Lander>(game, "ldr")) != null,
+            () => { lander.Score = 500; return true; },
+            () => game.gameState == GAME_OVER,
+            Pad("DOWN 1"), () => Get<GameOverScreen>(game, "gameOver").iChoice == 2, Pad("DOWN 0"), Frames(12),
+            Pad("DOWN 1"), () => Get<GameOverScreen>(game, "gameOver").iChoice == 3, Pad("DOWN 0"),
+            Pad("START 1"), Frames(3), Pad("START 0"), () => game.gameState == GAME }));
+        Assert.True(lander.pd.IsAlive);
+        Assert.Equal(0, lander.Score);
+        Assert.Contains(500, CE_HighScore.highScores.Select(h => h.Score));
+    }
+
+    [Fact]
     public void Game_over_offers_three_items_in_the_trial_and_two_in_the_full_version()
     {
         GameOverScreen gameOver = Get<GameOverScreen>(Loaded(), "gameOver");

@@ -184,7 +184,7 @@ static class TestGame
         public override void Draw(GameTime gameTime)
         {
             if (++frame > 5000)
-                throw new TimeoutException("the game did not get through its steps in 5000 frames");
+                throw new TimeoutException("the game did not get through its steps in 5000 frames (" + steps.Count + " left)");
             while (steps.Count > 0 && steps.Peek()())
                 steps.Dequeue();
             if (steps.Count == 0)
