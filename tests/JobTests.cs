@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MyLanderObj;
@@ -14,12 +13,6 @@ using static TestGame;
 /// </summary>
 public class JobTests
 {
-    static List<CE_HighScore.HighScoreData> ReadHighScores()
-    {
-        using (FileStream file = File.OpenRead(HighScoresFile))
-            return (List<CE_HighScore.HighScoreData>)new XmlSerializer(typeof(List<CE_HighScore.HighScoreData>)).Deserialize(file);
-    }
-
     static void Draw(Game1 game, Action<SpriteBatch> draw)
     {
         SpriteBatch sb = new SpriteBatch(game.GraphicsDevice);
@@ -172,14 +165,10 @@ public class JobTests
     public void Gentle_landing_on_a_pad_scores_the_pad_and_the_fuel_and_refuels()
     {
         Lander lander = Flight();
-        // Pad 0 spans terrain columns 272 to 382; the ground starts at screen y 670.
-        lander.pd.X = 330;
-        lander.pd.Y = 650;
-        lander.pd.sY = 0.1f;
         lander.pd.Fuel = 500;
-        lander.elapsedTime = 3;
-        LanderRules.FlyUntil(lander, () => lander.pd.bLanded);
-        Assert.True(lander.pd.IsAlive);
+        // Pad 0 spans terrain columns 272 to 382.
+        Assert.Equal(100 + 500, LanderRules.Land(lander, 330));
+        Assert.True(lander.pd.IsAlive && lander.pd.bLanded);
         Assert.Equal(100 + 500, lander.Score);
         Assert.Equal(1000, lander.pd.Fuel);
     }

@@ -35,7 +35,7 @@ public class LanderRules
     /// Puts the lander over a terrain column at y 644, dropping gently towards the flat ground
     /// (touched at y 653), and flies it down. Returns the score the landing frame added.
     /// </summary>
-    static int Land(Lander lander, int column, bool advanced = false, float tilt = 0, float speedY = 0.05f)
+    internal static int Land(Lander lander, int column, bool advanced = false, float tilt = 0, float speedY = 0.05f)
     {
         lander.myBKG.offset = 330 - column;
         lander.pd.X = 330;

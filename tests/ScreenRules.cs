@@ -141,11 +141,7 @@ public class ScreenRules
             down.ToArray(), PressA(), new Func<bool>[] { () => quit.bSaved && Get<int>(quit, "iChoice") == 5 },
             PressA())));
         Assert.Contains("sign-in asked", said);
-        using (FileStream file = File.OpenRead(HighScoresFile))
-        {
-            var saved = (List<CE_HighScore.HighScoreData>)new XmlSerializer(typeof(List<CE_HighScore.HighScoreData>)).Deserialize(file);
-            Assert.Single(saved, h => h.Score == 1700 && h.PlayerName == "Guest");
-        }
+        Assert.Single(ReadHighScores(), h => h.Score == 1700 && h.PlayerName == "Guest");
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -69,6 +70,12 @@ static class TestGame
     public static string HighScoresFile
     {
         get { return Path.Combine(StorageDevice.Root, "Lander", "HighScores.xml"); }
+    }
+
+    public static List<CE_HighScore.HighScoreData> ReadHighScores()
+    {
+        using (FileStream file = File.OpenRead(HighScoresFile))
+            return (List<CE_HighScore.HighScoreData>)new XmlSerializer(typeof(List<CE_HighScore.HighScoreData>)).Deserialize(file);
     }
 
     /// <summary>
