@@ -125,7 +125,10 @@ namespace MyLanderObj
             {
                 
                 StaticVariables.strE = ex.Message;
-                LoadBestTimes();
+                // Retried once, only after a device was just chosen; a retry with the device
+                // already connected would come straight back here.
+                if (result != null)
+                    LoadBestTimes();
 
 
             }
@@ -238,7 +241,9 @@ namespace MyLanderObj
             }
             catch (Exception exp)
             {
-                SaveBestTimes();
+                // Retried once, as in LoadBestTimesCallback.
+                if (result != null)
+                    SaveBestTimes();
                 StaticVariables.strE = exp.Message;
             }
         }
@@ -247,8 +252,9 @@ namespace MyLanderObj
         {
             HighScoreData newHS;
 
-            // Appends to whatever the list already holds. The scores run from i = 10 (2000, level
+            // Replaces whatever the list already holds. The scores run from i = 10 (2000, level
             // 10) down to i = 1 (200, level 1).
+            highScores.Clear();
             for (int i = numScores; i > 0; i--)
             {
                 newHS = new HighScoreData();
@@ -319,7 +325,9 @@ namespace MyLanderObj
             }
             catch (Exception exp)
             {
-                SaveNewScores();
+                // Retried once, as in LoadBestTimesCallback.
+                if (result != null)
+                    SaveNewScores();
                 StaticVariables.strE = exp.Message;
             }
 

@@ -240,6 +240,25 @@ public class ScreenRules
     }
 
     [Fact]
+    public void A_score_file_that_cannot_be_read_or_written_fails_with_its_message_and_is_not_retried_for_ever()
+    {
+        Loaded();
+        Directory.CreateDirectory(Path.GetDirectoryName(HighScoresFile));
+        File.WriteAllText(HighScoresFile, "not xml");
+        Assert.Empty(CE_HighScore.GetHighScores());
+        StaticVariables.strE = null;
+        StaticVariables.pScore = 1600;
+        CE_HighScore.SaveBestTimes();
+        Assert.NotNull(StaticVariables.strE);
+        Assert.Equal("not xml", File.ReadAllText(HighScoresFile));
+
+        Loaded();
+        Directory.CreateDirectory(HighScoresFile);      // a folder where the file goes
+        Assert.Equal(10, CE_HighScore.GetHighScores().Count);
+        Assert.NotNull(StaticVariables.strE);
+    }
+
+    [Fact]
     public void The_terrain_file_loads_as_columns_of_sixty_bytes_of_row_bits()
     {
         Background bkg = Get<Background>(Loaded(), "bkg");
