@@ -271,7 +271,7 @@ namespace MyLanderObj
             if (bNearGround)
             {
                 //If the lander is moving too fast to land. 
-                if (pd.sX > fMaxLandSpeedX || pd.sY > fMaxLandSpeedY)
+                if (Math.Abs(pd.sX) > fMaxLandSpeedX || pd.sY > fMaxLandSpeedY)
                 {
                     // Flashing cycle of 11 frames: the red speeds are shown while the counter is 0
                     // to 4 and hidden while it is 5 to 10.
@@ -1366,7 +1366,7 @@ namespace MyLanderObj
                     }
 
                     //Check landing speed and where the terrain was hit.
-                    if (pd.sX > fMaxLandSpeedX || pd.sY > fMaxLandSpeedY || yCenter < 10)
+                    if (Math.Abs(pd.sX) > fMaxLandSpeedX || pd.sY > fMaxLandSpeedY || yCenter < 10)
                     {
                         bBadLanding = true;
                     }

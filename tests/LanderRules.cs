@@ -35,12 +35,12 @@ public class LanderRules
     /// Puts the lander over a terrain column at y 644, dropping gently towards the flat ground
     /// (touched at y 653), and flies it down. Returns the score the landing frame added.
     /// </summary>
-    internal static int Land(Lander lander, int column, bool advanced = false, float tilt = 0, float speedY = 0.05f)
+    internal static int Land(Lander lander, int column, bool advanced = false, float tilt = 0, float speedY = 0.05f, float speedX = 0)
     {
         lander.myBKG.offset = 330 - column;
         lander.pd.X = 330;
         lander.pd.Y = 644;
-        lander.pd.sX = 0;
+        lander.pd.sX = speedX;
         lander.pd.sY = speedY;
         lander.pd.Rotation = tilt;
         lander.pd.RotationMomentum = 0;
@@ -125,6 +125,10 @@ public class LanderRules
     {
         Lander lander = Flight();
         Land(lander, 600, false, 0, 0.2f);
+        Assert.False(lander.pd.IsAlive);
+
+        lander = Flight();
+        Land(lander, 600, speedX: -0.4f);
         Assert.False(lander.pd.IsAlive);
 
         lander = Flight();
