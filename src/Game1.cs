@@ -135,7 +135,6 @@ namespace MyLanderObj
             // Play is called every frame. If the instance is already playing, this has no effect.
             seiMusic.Play();
             inp.GetInput();
-            base.Update(gameTime);
             switch (gameState)
             {
                 case SPLASH:
@@ -228,13 +227,15 @@ namespace MyLanderObj
                 case GAME:
                     int kButton = inp.inpButton;
                     // Back, Start or a disconnected gamepad opens the quit screen. The elapsed
-                    // flight time is saved so Continue can restore it.
+                    // flight time is saved so Continue can restore it, and the motors stop until
+                    // play sets them again.
                     if (    (kButton == Input.XINPUT_GAMEPAD_BACK) || 
                             (!GamePad.GetState(pI).IsConnected) || 
                             (kButton == Input.XINPUT_GAMEPAD_START))
                     {
                         bQuit = true;
                         elapsedTime = ldr.elapsedTime;
+                        inp.VibrateOff();
                     }
  
                         if (bQuit)
