@@ -351,12 +351,12 @@ namespace MyLanderObj
                 if (localscore < 100000 && localscore > 9999)
                 {   score += "0";
                 }
-                else if (localscore < 10000 && localscore > 999)
+                else if (localscore < 10000)
                 {   score += "00";
                 }
             }     
             int thousands;
-            if (localscore / 1000 > 0)
+            if (localscore / 1000 > 0 || score.Length > 0)
             {   thousands = localscore / 1000;
                 score += thousands.ToString();
                 localscore = localscore - (1000 * thousands);
@@ -479,7 +479,7 @@ namespace MyLanderObj
                 {   bRightThrust = true;
                     bLeftThrust = false;
                     RotateRight(rotTime);
-                    pd.Fuel -= 0.80f * fUp;
+                    pd.Fuel -= 0.20f * fUp;
                 }
                 if (fUp > 0.1 && pd.Fuel > 0)
                 {   pd.thrustOn = true;
