@@ -170,7 +170,7 @@ namespace MyLanderObj
             }
 
             // The panels follow the player vertically below pd.Y 150, shifting down by 150 - pd.Y.
-            // For example, pd.Y 100 gives 50. Below -1050 they are pinned at 1050.
+            // For example, pd.Y 100 gives 50. Below -1050 they are pinned at 1200.
             if (pd.Y < 150)
             {
                 mBackgroundOne.Position.Y = -(pd.Y - 150);
@@ -181,11 +181,11 @@ namespace MyLanderObj
 
                 if (pd.Y < -1050)
                 {
-                    mBackgroundOne.Position.Y = 1050;
-                    mBackgroundTwo.Position.Y = 1050;
-                    mBackgroundThree.Position.Y = 1050;
-                    mBackgroundFour.Position.Y = 1050;
-                    mBackgroundFive.Position.Y = 1050;
+                    mBackgroundOne.Position.Y = 1200;
+                    mBackgroundTwo.Position.Y = 1200;
+                    mBackgroundThree.Position.Y = 1200;
+                    mBackgroundFour.Position.Y = 1200;
+                    mBackgroundFive.Position.Y = 1200;
                 }
             }
             else
@@ -232,7 +232,7 @@ namespace MyLanderObj
         private void ReadTextureFile()
         {
             int i = 0;
-            StreamReader sr = new StreamReader("Content/lunartex.txt");
+            using StreamReader sr = new StreamReader("Content/lunartex.txt");
             
             while (!sr.EndOfStream)
             {

@@ -240,11 +240,11 @@ public class LanderRules
     }
 
     [Fact]
-    public void Background_follows_the_lander_above_y_150_down_to_1050()
+    public void Background_follows_the_lander_above_y_150_and_stops_at_1200()
     {
         Background bkg = Get<Background>(Loaded(), "bkg");
         Sprite panel = Get<Sprite>(bkg, "mBackgroundThree");
-        foreach (float[] c in new[] { new[] { 100f, 50f }, new[] { -1100f, 1050f }, new[] { 300f, 0f } })
+        foreach (float[] c in new[] { new[] { 100f, 50f }, new[] { -1100f, 1200f }, new[] { 300f, 0f } })
         {
             bkg.Update(null, 0, new Lander.PlayerData { Y = c[0] });
             Assert.Equal(c[1], panel.Position.Y);
