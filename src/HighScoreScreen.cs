@@ -44,7 +44,7 @@ namespace MyLanderObj
             }
 
             // exit
-            if ((button & (int)MXInput.Buttons.B) != 0)
+            if ((button & (int)Buttons.B) != 0)
             {
                 done = true;
             }

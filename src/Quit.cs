@@ -110,7 +110,7 @@ namespace MyLanderObj
            {
                // Only A pressed on its own selects an item. Any other button state below counts as
                // a release.
-               if (button == (int)MXInput.Buttons.A)
+               if (button == (int)Buttons.A)
                {
                    switch (iChoice)
                    {
@@ -143,7 +143,7 @@ namespace MyLanderObj
            }
            else // we selected an iitem and are waiting for the "Release"
            {
-               if (button != (int)MXInput.Buttons.A)
+               if (button != (int)Buttons.A)
                {
                    if (iPurchaseChoice == 1)
                    {
@@ -223,7 +223,7 @@ namespace MyLanderObj
                 iPurchaseChoice = 0;
                 iChoice = RESUME_CHOICE_NUMBER;
 
-                while (button == (int)MXInput.Buttons.A)
+                while (button == (int)Buttons.A)
                 { 
                 }
             }
@@ -243,7 +243,7 @@ namespace MyLanderObj
                     iChoice = BUY_CHOICE_NUMBER;
                 }
 
-                while (button == (int)MXInput.Buttons.A)
+                while (button == (int)Buttons.A)
                 {
                 }
             }
@@ -264,7 +264,7 @@ namespace MyLanderObj
                         iMaxItems--;
 
                     // If Up and Down are both held, both are applied in the same call.
-                    if ((button & (int)MXInput.Buttons.UP) != 0)
+                    if ((button & (int)Buttons.DPadUp) != 0)
                     {
                         iDebounce = 10;
 
@@ -274,7 +274,7 @@ namespace MyLanderObj
                             iChoice--;
                     }
 
-                    if ((button & (int)MXInput.Buttons.DOWN) != 0)
+                    if ((button & (int)Buttons.DPadDown) != 0)
                     {
                         iDebounce = 10;
 
@@ -290,7 +290,7 @@ namespace MyLanderObj
                     
                     // Trial mode keeps all 5 items. Once saved, Save Score (4) is skipped in both
                     // directions; for example, Up from 5 goes to 3.
-                    if ((button & (int)MXInput.Buttons.UP) != 0)
+                    if ((button & (int)Buttons.DPadUp) != 0)
                     {
                         iDebounce = 10;
 
@@ -307,7 +307,7 @@ namespace MyLanderObj
                             iChoice--;
                     }
 
-                    if ((button & (int)MXInput.Buttons.DOWN) != 0)
+                    if ((button & (int)Buttons.DPadDown) != 0)
                     {
                         iDebounce = 10;
 
