@@ -175,13 +175,13 @@ namespace MyLanderObj
                     {
                         // Get the path of the save game
                         string filename = Path.Combine(container.Path, "HighScores.xml");
-                            using (FileStream responsefileStream = File.OpenRead(filename))
+                            using (FileStream fileStream = File.OpenRead(filename))
                             {
                                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<HighScoreData>));
-                                    highScores = (List<HighScoreData>)xmlSerializer.Deserialize(responsefileStream);
+                                    highScores = (List<HighScoreData>)xmlSerializer.Deserialize(fileStream);
                                     // insert the player into the high scores
                                     // see if player scored any higher than others
-                                    bool male = false;
+                                    bool isHighScore = false;
                                     // The list is taken as sorted highest first. The new score
                                     // goes above the first entry it strictly beats, so a tie does
                                     // not displace an existing entry. For scores 2000, 1800, 1600,
@@ -191,12 +191,12 @@ namespace MyLanderObj
                                         if (StaticVariables.pScore > highScores[i].Score)
                                         {
                                             newEntryIndex = i;
-                                            male=true;
+                                            isHighScore=true;
                                             break;
                                         }
                                     }
 
-                                    if (male)
+                                    if (isHighScore)
                                     {
                                         // Shifts entries down from the end. The last entry falls
                                         // off and the count stays the same.

@@ -42,7 +42,7 @@ namespace MyLanderObj
         Menu menuObj;
         OptionScreen option;
         Quit myQuit;
-        CE_HighScore his;
+        CE_HighScore highScore;
 
         int screenWidth;
         int screenHeight;
@@ -75,7 +75,7 @@ namespace MyLanderObj
             ldr = new Lander();
             ldr.myBKG = bkg;
             inp = new Input();
-            his = new CE_HighScore();
+            highScore = new CE_HighScore();
             splash = new SplashScreen();
             option = new OptionScreen();
             menuObj = new Menu();

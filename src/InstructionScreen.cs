@@ -58,15 +58,15 @@ namespace MyLanderObj
         {
             // The path is relative to the working directory, and a missing file throws from the
             // constructor.
-            using (StreamReader RstreamReader = new StreamReader("Content/instr.txt"))
+            using (StreamReader streamReader = new StreamReader("Content/instr.txt"))
             {
-                while (!RstreamReader.EndOfStream)
+                while (!streamReader.EndOfStream)
                 {
-                    string str = RstreamReader.ReadLine();
+                    string str = streamReader.ReadLine();
                     lines[iNumLines] = str;
                     iNumLines++;
                 }
-                RstreamReader.Close();
+                streamReader.Close();
             }    
         }
     }

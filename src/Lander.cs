@@ -1119,7 +1119,7 @@ namespace MyLanderObj
                     bkgIndex = (3200 - myBKG.offset + (int)pd.X) % 3200;
                 }
                 // 0 or positive Y is measured from terrain row 1430 in background coordinates.
-                int tmpIndex1;
+                int byteIndex;
                 
                 //get the contour index of the player
                 int playerIndex = bkgIndex;
@@ -1183,13 +1183,13 @@ namespace MyLanderObj
                         {
                             // Byte = column × 60 + row / 8, bit = row % 8. For example, column 10
                             // and row 83 give byte 610, bit 3.
-                            tmpIndex1 = bkgIndex * 60 + iYPlayer / 8;
-                            if (tmpIndex1 >= 192000)
+                            byteIndex = bkgIndex * 60 + iYPlayer / 8;
+                            if (byteIndex >= 192000)
                             {
-                                tmpIndex1 %= 192000;
+                                byteIndex %= 192000;
                             }
 
-                            if ((myBKG.terrainContourOne[tmpIndex1] & (1 << (iYPlayer % 8))) > 0)
+                            if ((myBKG.terrainContourOne[byteIndex] & (1 << (iYPlayer % 8))) > 0)
                             {
                                 bCrash = true;
                                 yCenter = j;
@@ -1231,13 +1231,13 @@ namespace MyLanderObj
                         iYPlayer = (int)ff + myBKG.YOffset - 1430;
                         if (iYPlayer > 0)
                         {
-                            tmpIndex1 = bkgIndex * 60 + iYPlayer / 8;
-                            if (tmpIndex1 >= 192000)
+                            byteIndex = bkgIndex * 60 + iYPlayer / 8;
+                            if (byteIndex >= 192000)
                             {
-                                tmpIndex1 %= 192000;
+                                byteIndex %= 192000;
                             }
 
-                            if ((myBKG.terrainContourOne[tmpIndex1] & (1 << (iYPlayer % 8))) > 0)
+                            if ((myBKG.terrainContourOne[byteIndex] & (1 << (iYPlayer % 8))) > 0)
                             {
                                 bCrash = true;
                                 yCenter = j;
@@ -1277,18 +1277,18 @@ namespace MyLanderObj
                         int yCoordOnPlanet = (int)ff + myBKG.YOffset - 1430;
                         if (yCoordOnPlanet > 0)
                         {
-                            tmpIndex1 = bkgIndex * 60 + yCoordOnPlanet / 8;
-                            if (tmpIndex1 >= 192000)
+                            byteIndex = bkgIndex * 60 + yCoordOnPlanet / 8;
+                            if (byteIndex >= 192000)
                             {
-                                tmpIndex1 = tmpIndex1 % 192000;
+                                byteIndex = byteIndex % 192000;
                             }
 
-                            int tmpContourOne = yCoordOnPlanet % 8;
+                            int startBit = yCoordOnPlanet % 8;
                             // Height within a two-byte (16-row) window: 0 to 7 in the first byte,
                             // 8 to 15 in the next, 16 if both are empty.
-                            for (int t = tmpContourOne; t < 8; t++)
+                            for (int t = startBit; t < 8; t++)
                             {
-                                if ((myBKG.terrainContourOne[tmpIndex1] & (1 << t)) > 0)
+                                if ((myBKG.terrainContourOne[byteIndex] & (1 << t)) > 0)
                                 {
                                     bCrash = true;
                                     yCoordOffplanet[i] = t;
@@ -1299,10 +1299,10 @@ namespace MyLanderObj
                             if (yCoordOffplanet[i] == -1)
                             {
                                 //Not found yet, check the next byte of the contour
-                                tmpContourOne = (yCoordOnPlanet + 8) % 8;
+                                startBit = (yCoordOnPlanet + 8) % 8;
                                 for (int t = 0; t < 8; t++)
                                 {
-                                    if ((myBKG.terrainContourOne[tmpIndex1 + 1] & (1 << t)) > 0)
+                                    if ((myBKG.terrainContourOne[byteIndex + 1] & (1 << t)) > 0)
                                     {
                                         bCrash = true;
                                         yCoordOffplanet[i] = t + 8; //We are in the next array
@@ -1543,7 +1543,7 @@ namespace MyLanderObj
             Matrix Crater = Matrix.CreateTranslation(-explosionTexture.Width / 2,
                       -explosionTexture.Height / 2, 0) *
                       Matrix.CreateRotationZ((float)rand) *
-                      Matrix.CreateScale((size / explosionTexture.Width) * fMaxLandSpeedX) *
+                      Matrix.CreateScale((size / explosionTexture.Width) * 0.25f) *
                       Matrix.CreateTranslation(explosionPos.X,
                       explosionPos.Y, 0);
 
@@ -1571,7 +1571,7 @@ namespace MyLanderObj
             // Age is measured in milliseconds of game time.
             particle.BirthTime = (float)gameTime.TotalGameTime.TotalMilliseconds;
             particle.MaxAge = maxAge;
-            particle.Scaling = fMaxLandSpeedX;
+            particle.Scaling = 0.25f;
             particle.ModColor = Color.White;
             float size = (float)random.NextDouble() * explosionSize;
             Vector2 velocity = new Vector2(size, 0);
@@ -1691,14 +1691,14 @@ namespace MyLanderObj
         {
             // Moves the flame 12 pixels from the lander centre in the direction of the nose angle.
             // The clamp below matches the 150-pixel floor used when drawing the lander.
-            float height = 12 * (float)Math.Cos(pd.Rotation + Math.PI / 2);
-            float width = 12 * (float)Math.Sin(pd.Rotation + Math.PI / 2);
+            float offsetX = 12 * (float)Math.Cos(pd.Rotation + Math.PI / 2);
+            float offsetY = 12 * (float)Math.Sin(pd.Rotation + Math.PI / 2);
             //Place the flame below the lander.
             Vector2 pos = new Vector2(0, 0);
-            pos.X = pd.X + (float)height;
-            pos.Y = pd.Y + (float)width;
-            if (pos.Y < 153f + (float)width)
-                pos.Y = 153f + (float)width;
+            pos.X = pd.X + (float)offsetX;
+            pos.Y = pd.Y + (float)offsetY;
+            if (pos.Y < 153f + (float)offsetY)
+                pos.Y = 153f + (float)offsetY;
 
             // The origin is the top centre of the flame, so it hangs from that point. Its length
             // scales with fUp.

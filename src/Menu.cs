@@ -21,7 +21,7 @@ namespace MyLanderObj
         public bool bAdvanced;
         public bool bDemo;
 
-        Texture2D instrScreen;
+        Texture2D menuScreen;
         SpriteFont font;
         int iChoice;
         int iDebounce;
@@ -42,7 +42,7 @@ namespace MyLanderObj
         public void LoadContent(ContentManager theContentManager)
         {
             font = theContentManager.Load<SpriteFont>("LucidaSans20");
-            instrScreen = theContentManager.Load<Texture2D>("LanderMenuScreen");
+            menuScreen = theContentManager.Load<Texture2D>("LanderMenuScreen");
             done = false;
             bAdvanced = false;
             bDemo = false;
@@ -267,7 +267,7 @@ namespace MyLanderObj
                 return;
             }
             sb.GraphicsDevice.Clear(Color.Yellow);
-            sb.Draw(instrScreen, Vector2.Zero, Color.White);
+            sb.Draw(menuScreen, Vector2.Zero, Color.White);
             // Text X positions are written as offsets from 400 (350 for the title). For example,
             // 400 - 230 = 170 px, and the rows step 50 px apart from Y = 350.
             sb.DrawString(font, "MENU", new Vector2(350 - 230, 300), Color.Chartreuse);
