@@ -71,10 +71,9 @@ namespace MyLanderObj
             StreamReader sr = new StreamReader(@"Content/credits.txt");
             while (!sr.EndOfStream)
             {
-                string hashline = sr.ReadLine();
                 // The array holds 100 entries, so a 101st line in credits.txt throws
                 // IndexOutOfRangeException while loading.
-                lines[iNumLines] = hashline;
+                lines[iNumLines] = sr.ReadLine();
                 iNumLines += 1;
             }
             sr.Close();

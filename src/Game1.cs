@@ -131,7 +131,7 @@ namespace MyLanderObj
 
         protected override void Update(GameTime gameTime)
         {
-            seiMusic.Volume = (float)0.5;
+            seiMusic.Volume = 0.5f;
             // Play is called every frame. If the instance is already playing, this has no effect.
             seiMusic.Play();
             inp.GetInput();
@@ -325,7 +325,7 @@ namespace MyLanderObj
                             // play continues.
                             if (seiMusic.State == SoundState.Stopped)
                             {
-                                seiMusic.Volume = (float)0.5;
+                                seiMusic.Volume = 0.5f;
                                 seiMusic.Play();
                             }
                             else
@@ -340,7 +340,7 @@ namespace MyLanderObj
                                 // lander is flying with no thrust.
                                 if (iVibrateCnt < 20)
                                 {
-                                    inp.VibrateOn((float)0.7);
+                                    inp.VibrateOn(0.7f);
                                     iVibrateCnt++;
 
                                 }
@@ -353,7 +353,7 @@ namespace MyLanderObj
                             {
                                 if (iVibrateCnt < 10)
                                 {
-                                    inp.VibrateOn((float)0.3);
+                                    inp.VibrateOn(0.3f);
                                     iVibrateCnt++;
 
                                 }
@@ -366,11 +366,11 @@ namespace MyLanderObj
                             {
                                 // Main thrust drives only the left motor. Side thrust drives only
                                 // the right motor.
-                                inp.VibrateLeftOn((float)0.07);
+                                inp.VibrateLeftOn(0.07f);
                             }
                             else if ((ldr.bLeftThrust) || (ldr.bRightThrust))
                             {
-                                inp.VibrateRightOn((float)0.12);
+                                inp.VibrateRightOn(0.12f);
                             }
                             else
                             {

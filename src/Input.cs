@@ -222,19 +222,19 @@ namespace MyLanderObj
         /// </summary>
         public void VibrateOn(float level)
         {
-            GamePad.SetVibration(ctlIndex, (float)level, (float)level);
+            GamePad.SetVibration(ctlIndex, level, level);
         }
         public void VibrateLeftOn(float level)
         {
-            GamePad.SetVibration(ctlIndex, (float)(level), (float)0.0);
+            GamePad.SetVibration(ctlIndex, level, 0.0f);
         }
         public void VibrateRightOn(float level)
         {
-            GamePad.SetVibration(ctlIndex, (float)(0.0), (float)(level));
+            GamePad.SetVibration(ctlIndex, 0.0f, level);
         }
         public void VibrateOff()
         {
-            GamePad.SetVibration(ctlIndex, (float)0.0, (float)0.0);
+            GamePad.SetVibration(ctlIndex, 0.0f, 0.0f);
         }
     }
 }

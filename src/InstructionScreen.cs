@@ -62,8 +62,7 @@ namespace MyLanderObj
             {
                 while (!streamReader.EndOfStream)
                 {
-                    string str = streamReader.ReadLine();
-                    lines[iNumLines] = str;
+                    lines[iNumLines] = streamReader.ReadLine();
                     iNumLines++;
                 }
                 streamReader.Close();

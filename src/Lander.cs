@@ -240,11 +240,9 @@ namespace MyLanderObj
             if (iSideFlameTime >= 0)
                 DrawSmoke(sb, bLeftThrust, bRightThrust);
 
-            //Get our rotation and draw our lander.
-            double rot = pd.Rotation;
-
+            //Draw our lander.
             if (pd.IsAlive)
-                sb.Draw(landerTexture, pos, null, Color.Silver, (float)rot,
+                sb.Draw(landerTexture, pos, null, Color.Silver, pd.Rotation,
                 new Vector2(landerTexture.Width / 2, landerTexture.Height / 2), landerScaling,
                 SpriteEffects.None, 1f);
 
@@ -260,7 +258,7 @@ namespace MyLanderObj
                 // The particle index is used as the rotation, so each sprite in the same explosion
                 // is turned differently. The origin 256,256 assumes a 512×512 explosion texture.
                 sb.Draw(explosionTexture, currParticle.Position, null,
-                        currParticle.ModColor, (float)i,
+                        currParticle.ModColor, i,
                         new Vector2(256, 256), currParticle.Scaling,
                         SpriteEffects.None, 1f);
             }
@@ -1177,8 +1175,7 @@ namespace MyLanderObj
                         if (bkgIndex >= 3200)
                             bkgIndex = 0;
                         //This gives the offset from the planet center in background
-                        float ff = pd.Y + j;
-                        iYPlayer = (int)ff + myBKG.YOffset - 1430;
+                        iYPlayer = (int)(pd.Y + j) + myBKG.YOffset - 1430;
                         if (iYPlayer > 0)
                         {
                             // Byte = column × 60 + row / 8, bit = row % 8. For example, column 10
@@ -1212,7 +1209,7 @@ namespace MyLanderObj
                 }
 
                 //Check the middle of the player
-                bkgIndex = st + (int)(iPlayerWidth / 14);
+                bkgIndex = st + iPlayerWidth / 14;
 
                 for (int i = -iPlayerWidth / 7; i <= iPlayerWidth / 7; i++)
                 {
@@ -1226,9 +1223,7 @@ namespace MyLanderObj
                             bkgIndex = 0;
 
                         //This gives the offset from the planet center in background
-                        float ff = pd.Y + j;
-
-                        iYPlayer = (int)ff + myBKG.YOffset - 1430;
+                        iYPlayer = (int)(pd.Y + j) + myBKG.YOffset - 1430;
                         if (iYPlayer > 0)
                         {
                             byteIndex = bkgIndex * 60 + iYPlayer / 8;
@@ -1264,7 +1259,7 @@ namespace MyLanderObj
                     int[] yCoordOffplanet = new int[iPlayerWidth];
                     //Start at the left side of the player
                     bkgIndex = st;
-                    float ff = pd.Y + (iPlayerHeight * 6) / 16;
+                    float fLanderBottom = pd.Y + (iPlayerHeight * 6) / 16;
 
                     // Only iPlayerWidth / 2 columns are sampled, starting from the left quarter
                     // point. The array is sized for the full width.
@@ -1274,7 +1269,7 @@ namespace MyLanderObj
                         // 1430 keep -1 and so count as the lowest height.
                         yCoordOffplanet[i] = -1;
 
-                        int yCoordOnPlanet = (int)ff + myBKG.YOffset - 1430;
+                        int yCoordOnPlanet = (int)fLanderBottom + myBKG.YOffset - 1430;
                         if (yCoordOnPlanet > 0)
                         {
                             byteIndex = bkgIndex * 60 + yCoordOnPlanet / 8;
@@ -1371,11 +1366,8 @@ namespace MyLanderObj
                         bBadLanding = true;
                     }
 
-                    //Make the starting point relative to the larger screen
-                    float fScreenIndex = (st / 640);
-
                     //This is the landing pad index
-                    int iPad = (int)fScreenIndex;
+                    int iPad = st / 640;
 
                     //Make sure we are in the center of a landing
                     //pad to gain points.
@@ -1542,7 +1534,7 @@ namespace MyLanderObj
             // to the crash point.
             Matrix Crater = Matrix.CreateTranslation(-explosionTexture.Width / 2,
                       -explosionTexture.Height / 2, 0) *
-                      Matrix.CreateRotationZ((float)rand) *
+                      Matrix.CreateRotationZ(rand) *
                       Matrix.CreateScale((size / explosionTexture.Width) * 0.25f) *
                       Matrix.CreateTranslation(explosionPos.X,
                       explosionPos.Y, 0);
@@ -1577,7 +1569,7 @@ namespace MyLanderObj
             Vector2 velocity = new Vector2(size, 0);
 
             // Random whole-degree direction, with a random speed up to explosionSize.
-            float angle = MathHelper.ToRadians((float)random.Next(360));
+            float angle = MathHelper.ToRadians(random.Next(360));
 
             velocity = Vector2.Transform(velocity, Matrix.CreateRotationZ(angle));
             particle.Direction = velocity;
@@ -1695,15 +1687,15 @@ namespace MyLanderObj
             float offsetY = 12 * (float)Math.Sin(pd.Rotation + Math.PI / 2);
             //Place the flame below the lander.
             Vector2 pos = new Vector2(0, 0);
-            pos.X = pd.X + (float)offsetX;
-            pos.Y = pd.Y + (float)offsetY;
-            if (pos.Y < 153f + (float)offsetY)
-                pos.Y = 153f + (float)offsetY;
+            pos.X = pd.X + offsetX;
+            pos.Y = pd.Y + offsetY;
+            if (pos.Y < 153f + offsetY)
+                pos.Y = 153f + offsetY;
 
             // The origin is the top centre of the flame, so it hangs from that point. Its length
             // scales with fUp.
             sb.Draw(thrustTexture[iFlameTime], pos, null, Color.Yellow,
-                    (float)pd.Rotation,
+                    pd.Rotation,
                     new Vector2(thrustTexture[iFlameTime].Width / 2, 0),
                     thrustScaling * fUp, SpriteEffects.None, 1f);
         }
@@ -1721,7 +1713,7 @@ namespace MyLanderObj
             {
                 pos.X = pd.X;
                 sb.Draw(leftSideThrustTexture[iSideFlameTime], pos, null, Color.LightBlue,
-                        (float)pd.Rotation,
+                        pd.Rotation,
                         new Vector2(leftSideThrustTexture[iSideFlameTime].Width, 0),
                         thrustScaling, SpriteEffects.None, 1f);
                 return;
@@ -1731,7 +1723,7 @@ namespace MyLanderObj
             {
                 pos.X = pd.X;
                 sb.Draw(rightSideThrustTexture[iSideFlameTime], pos, null, Color.LightBlue,
-                        (float)pd.Rotation,
+                        pd.Rotation,
                         new Vector2(0, 0),
                         thrustScaling, SpriteEffects.None, 1f);
             }
