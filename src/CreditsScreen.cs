@@ -35,9 +35,8 @@ namespace MyLanderObj
         }
         public void Update(int button)
         {
-            // Only an exact match counts: a value that combines 0x2000 with other bits will not
-            // close the screen.
-            if (button == 0x2000) // B button
+            // Only an exact match counts: B together with other bits will not close the screen.
+            if (button == Input.XINPUT_GAMEPAD_B)
             {
                 done = true;
             }

@@ -454,7 +454,7 @@ namespace MyLanderObj
 
         /// <summary>
         /// Update for analog input. fSide and fUp use a 0.1 dead zone; fUp scales both main-engine
-        /// fuel burn and thrust. Only cmd bit 32768 is read here.
+        /// fuel burn and thrust. Only cmd's Y bit is read here.
         /// </summary>
         public void Update(GameTime gameTime, int cmd, bool bAdv, GraphicsDevice device, float fSide, float fUp)
         {
@@ -483,8 +483,8 @@ namespace MyLanderObj
                 {   pd.thrustOn = true;
                 }        
                      
-                // Bit 32768 zeroes sideways speed and levels the lander at once.
-                if ((cmd & 32768) != 0)     //rotation off switch
+                // The Y bit zeroes sideways speed and levels the lander at once.
+                if ((cmd & Input.XINPUT_GAMEPAD_Y) != 0)     //rotation off switch
                 {
                     pd.sX = 0;
                     pd.RotationMomentum = 0;
@@ -772,13 +772,13 @@ namespace MyLanderObj
                 // flag bit falls to default. The flag checks below can still set thrust.
                 switch (cmd)
                 {
-                    case 1: //fire main rockets
+                    case Input.THRUST: //fire main rockets
                         if (pd.Fuel > 0)
                         {
                             pd.thrustOn = true;
                         }
                         break;
-                    case 2: //left control jet (aka CCW rotation)
+                    case Input.LEFT: //left control jet (aka CCW rotation)
                         if (pd.Fuel > 0)
                         {
                             bLeftThrust = true;
@@ -786,7 +786,7 @@ namespace MyLanderObj
                             RotateLeft(rotTime); 
                         }
                         break;
-                    case 4: //right control jet (aka CW rotation)
+                    case Input.RIGHT: //right control jet (aka CW rotation)
                         if (pd.Fuel > 0)
                         {
                             bRightThrust = true;
@@ -794,7 +794,7 @@ namespace MyLanderObj
                             RotateRight(rotTime); 
                         }
                         break;
-                    case 8: //This clears rotation
+                    case Input.STOP: //This clears rotation
                         pd.sX = 0;
                         pd.RotationMomentum = 0;
                         pd.Rotation = 0;
@@ -806,14 +806,14 @@ namespace MyLanderObj
                         break;
                 } //end switch
 
-                if ((cmd & 4096) != 0)     //accelerometer
+                if ((cmd & Input.XINPUT_GAMEPAD_A) != 0)     //accelerometer
                 {
                     if (pd.Fuel > 0)
                     {
                         pd.thrustOn = true;
                     }
                 }
-                if ((cmd & 256) != 0)      //roller left
+                if ((cmd & Input.XINPUT_GAMEPAD_LEFT_SHOULDER) != 0)      //roller left
                 {
                     if (pd.Fuel > 0)
                     {
@@ -821,7 +821,7 @@ namespace MyLanderObj
                         RotateLeft(rotTime);
                     }
                 }
-                if ((cmd & 512) != 0)      //roller right
+                if ((cmd & Input.XINPUT_GAMEPAD_RIGHT_SHOULDER) != 0)      //roller right
                 {
                     if (pd.Fuel > 0)
                     {
@@ -829,7 +829,7 @@ namespace MyLanderObj
                         RotateRight(rotTime);
                     }
                 }
-                if ((cmd & 32768) != 0)     //rotation off switch
+                if ((cmd & Input.XINPUT_GAMEPAD_Y) != 0)     //rotation off switch
                 {
                     pd.sX = 0;
                     pd.RotationMomentum = 0;

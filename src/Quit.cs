@@ -7,8 +7,8 @@ using Microsoft.Xna.Framework.Content;
 namespace MyLanderObj
 {
     /// <summary>
-    /// Pause menu. Items are numbered 1 to 5 to match the constants below and the literal numbers
-    /// used in Draw.
+    /// Pause menu. Items are numbered 1 to 5 by the constants below, which Update and Draw
+    /// share.
     /// </summary>
     class Quit
     {
@@ -349,7 +349,7 @@ namespace MyLanderObj
             }
             else
             {
-                if (iChoice == 4)
+                if (iChoice == SAVE_CHOICE_NUMBER)
                 {
                     color = Color.Coral;
                 }
@@ -361,7 +361,7 @@ namespace MyLanderObj
                 sb.DrawString(font, "Save Score", new Vector2(120, 550), color);
             }
 
-            if (iChoice == 3)
+            if (iChoice == MENU_CHOICE_NUMBER)
             {
                 color = Color.Coral;
             }
@@ -372,7 +372,7 @@ namespace MyLanderObj
 
             sb.DrawString(font, "Return to the Menu", new Vector2(120, 500), color);
 
-            if (iChoice == 1)
+            if (iChoice == RESUME_CHOICE_NUMBER)
             {
                 color = Color.Coral;
             }
@@ -383,7 +383,7 @@ namespace MyLanderObj
 
             sb.DrawString(font, "Resume Game", new Vector2(120, 400), color);
 
-            if (iChoice == 2)
+            if (iChoice == NEW_CHOICE_NUMBER)
             {
                 color = Color.Coral;
             }
@@ -397,7 +397,7 @@ namespace MyLanderObj
             // Purchase is drawn only in trial mode, matching the item count used in Update.
             if (Guide.IsTrialMode)
             {
-                if (iChoice == 5)
+                if (iChoice == BUY_CHOICE_NUMBER)
                 {
                     color = Color.Coral;
                 }
