@@ -9,9 +9,9 @@ using Xunit;
 using static TestGame;
 
 /// <summary>
-/// One test for each job in the plan, through the game's own screens as Game1 joins them.
+/// One test for each thing the game does, through its own screens as Game1 joins them.
 /// </summary>
-public class JobTests
+public class GameplayTests
 {
     static void Draw(Game1 game, Action<SpriteBatch> draw)
     {
